@@ -1,0 +1,68 @@
+using UnityEngine;
+
+public class ExplosionScript : MonoBehaviour
+{
+    private int explosionForce;
+    private float explosionRadius;
+    private float explosionUpward;
+    private float[] explosionRadiusNumbers;
+    private int randomIndex;
+
+    private Rigidbody[] rigidBody;
+
+    private Vector3[] startPositions;
+
+    void Awake()
+    {
+        // The y impulse is either -10 or 10, chosen per piece.
+        explosionRadiusNumbers = new float[]{-10, 10};
+        rigidBody = GetComponentsInChildren<Rigidbody>();
+        startPositions = new Vector3[rigidBody.Length];
+        
+        for (int i = 0; i < rigidBody.Length; i++)
+        {
+            // World positions are taken once in Awake so setStartPosition can reassemble the
+            // pieces.
+            startPositions[i] = rigidBody[i].gameObject.transform.position;
+        }
+    }
+
+    public void setStartPosition()
+    {
+        for (int i = 0; i < rigidBody.Length; i++)
+        {
+            rigidBody[i].gameObject.transform.position = startPositions[i];
+            // Kinematic pieces ignore physics and stay in place until Explode releases them.
+            rigidBody[i].isKinematic = true;
+        }
+        
+    }
+    
+    public void Explode()
+    {
+        
+        foreach(Rigidbody rb in rigidBody)
+        {
+            rb.isKinematic = false;
+            
+            // The integer range gives x impulses from -40 to 39.
+            explosionForce = Random.Range(-40, 40);
+            // The value is 0 or 1, which indexes the two-entry table above.
+            randomIndex = Random.Range(0, 2);
+            explosionRadius = explosionRadiusNumbers[randomIndex];
+            explosionUpward = Random.Range(-0.4f, 0.4f);
+            rb.AddForce(new Vector3(explosionForce, explosionRadius, explosionUpward), ForceMode.Impulse);
+            RandomRotation(rb.gameObject);
+        }
+    }
+    
+    private void RandomRotation(GameObject go)
+    {
+        Vector3 temp = go.transform.eulerAngles;
+        // Integer ranges give whole-degree angles from 0 to 179 on each axis.
+        temp.x = Random.Range(0, 180);
+        temp.y = Random.Range(0, 180);
+        temp.z = Random.Range(0, 180);
+        go.transform.eulerAngles = temp;
+    }
+}

@@ -89,6 +89,7 @@ public class AdsManager : MonoBehaviour
 
     private void Interstitial_OnAdClosed(object sender, EventArgs e)
     {
+        videoAd.Destroy();
         RequestInterstitial();
     }
 

@@ -11,6 +11,7 @@ public class ExplosionScript : MonoBehaviour
     private Rigidbody[] rigidBody;
 
     private Vector3[] startPositions;
+    private Quaternion[] startRotations;
 
     void Awake()
     {
@@ -18,12 +19,14 @@ public class ExplosionScript : MonoBehaviour
         explosionRadiusNumbers = new float[]{-10, 10};
         rigidBody = GetComponentsInChildren<Rigidbody>();
         startPositions = new Vector3[rigidBody.Length];
+        startRotations = new Quaternion[rigidBody.Length];
         
         for (int i = 0; i < rigidBody.Length; i++)
         {
-            // World positions are taken once in Awake so setStartPosition can reassemble the
-            // pieces.
+            // World positions and rotations are taken once in Awake so setStartPosition can
+            // reassemble the pieces.
             startPositions[i] = rigidBody[i].gameObject.transform.position;
+            startRotations[i] = rigidBody[i].gameObject.transform.rotation;
         }
     }
 
@@ -32,6 +35,7 @@ public class ExplosionScript : MonoBehaviour
         for (int i = 0; i < rigidBody.Length; i++)
         {
             rigidBody[i].gameObject.transform.position = startPositions[i];
+            rigidBody[i].gameObject.transform.rotation = startRotations[i];
             // Kinematic pieces ignore physics and stay in place until Explode releases them.
             rigidBody[i].isKinematic = true;
         }

@@ -191,7 +191,8 @@ public class GameTests
         Assert.False(scene.explosion.activeSelf);
         scene.explosion.SetActive(true);
         Assert.All(scene.explosion.GetComponentsInChildren<Rigidbody>(),
-            piece => Assert.True(piece.isKinematic && (piece.transform.position - scene.explosion.transform.position).magnitude < 0.5f));
+            piece => Assert.True(piece.isKinematic && (piece.transform.position - scene.explosion.transform.position).magnitude < 0.5f
+                && piece.transform.rotation.Equals(Quaternion.identity)));
         scene.Run("wait 3");
         Assert.True((Cube.position - new Vector3(0, 0, -3.5f)).magnitude < 0.01f);
     }

@@ -49,7 +49,7 @@ public class DiamondSpawnManager : MonoBehaviour
         projectilePos = new Vector3(2, 2, -4);
         for (int i = 0; i < pooledAmmount; i++)
         {
-            var projectile = (GameObject)GameObject.Instantiate(pooledObject);
+            var projectile = GameObject.Instantiate(pooledObject);
             projectile.transform.parent = gameObject.transform;
             projectile.SetActive(false);
             pooledObjects.Add(projectile);
@@ -100,7 +100,7 @@ public class DiamondSpawnManager : MonoBehaviour
         }
         
         // When every pooled diamond is active, the pool grows by one active, parented instance.
-        var gO = (GameObject)Instantiate(pooledObject);
+        var gO = Instantiate(pooledObject);
         gO.SetActive(true);
         pooledObjects.Add(gO);
         gO.transform.parent = gameObject.transform;

@@ -78,7 +78,7 @@ public class ProjectileSpawnManager : MonoBehaviour
         }
 
         // The pool grows by one inactive, parented instance when every one of this colour is in flight.
-        var gO = (GameObject)Instantiate(pooledObjects[colour]);
+        var gO = Instantiate(pooledObjects[colour]);
         gO.transform.parent = gameObject.transform;
         pools[colour].Add(gO);
         return gO;

@@ -43,7 +43,6 @@ public class DiamondSpawnManager : MonoBehaviour
     
     void Start()
     {
-        // Eight heights match the exclusive integer range 0 to 8 used below.
         yPositions = new float[] { 3, 3, 2.5f,1.5f,-1.5f, -2.5f, -3.5f, -4};
         pooledObjects = new List<GameObject>();
         projectilePos = new Vector3(2, 2, -4);
@@ -66,7 +65,7 @@ public class DiamondSpawnManager : MonoBehaviour
             
             if (Timer <= 0)
             {
-                index = UnityEngine.Random.Range(0, 8);
+                index = UnityEngine.Random.Range(0, yPositions.Length);
                 // The integer overload excludes the maximum, so x is one of -2, -1, 0 or 1.
                 projectilePos.x = UnityEngine.Random.Range(-2, 2);
                 projectilePos.y = yPositions[index];

@@ -51,8 +51,7 @@ public class ExplosionScript : MonoBehaviour
             
             // The integer range gives x impulses from -40 to 39.
             explosionForce = Random.Range(-40, 40);
-            // The value is 0 or 1, which indexes the two-entry table above.
-            randomIndex = Random.Range(0, 2);
+            randomIndex = Random.Range(0, explosionRadiusNumbers.Length);
             explosionRadius = explosionRadiusNumbers[randomIndex];
             explosionUpward = Random.Range(-0.4f, 0.4f);
             rb.AddForce(new Vector3(explosionForce, explosionRadius, explosionUpward), ForceMode.Impulse);

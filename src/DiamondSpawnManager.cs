@@ -9,7 +9,7 @@ public class DiamondSpawnManager : MonoBehaviour
     public GameObject pooledObject;
     public int pooledAmmount;
     private List<GameObject> pooledObjects;
-    private Vector3 projectilePos;
+    private Vector3 diamondPos;
     private float[] yPositions;
     private int index;
 
@@ -45,13 +45,13 @@ public class DiamondSpawnManager : MonoBehaviour
     {
         yPositions = new float[] { 3, 3, 2.5f,1.5f,-1.5f, -2.5f, -3.5f, -4};
         pooledObjects = new List<GameObject>();
-        projectilePos = new Vector3(2, 2, -4);
+        diamondPos = new Vector3(2, 2, -4);
         for (int i = 0; i < pooledAmmount; i++)
         {
-            var projectile = GameObject.Instantiate(pooledObject);
-            projectile.transform.parent = gameObject.transform;
-            projectile.SetActive(false);
-            pooledObjects.Add(projectile);
+            var diamond = GameObject.Instantiate(pooledObject);
+            diamond.transform.parent = gameObject.transform;
+            diamond.SetActive(false);
+            pooledObjects.Add(diamond);
             
 
         }
@@ -67,22 +67,22 @@ public class DiamondSpawnManager : MonoBehaviour
             {
                 index = UnityEngine.Random.Range(0, yPositions.Length);
                 // The integer overload excludes the maximum, so x is one of -2, -1, 0 or 1.
-                projectilePos.x = UnityEngine.Random.Range(-2, 2);
-                projectilePos.y = yPositions[index];
-                var spawnedProjectile = GetPooledObject();
-                spawnedProjectile.transform.position = projectilePos;
-                spawnedProjectile.SetActive(true);
+                diamondPos.x = UnityEngine.Random.Range(-2, 2);
+                diamondPos.y = yPositions[index];
+                var spawnedDiamond = GetPooledObject();
+                spawnedDiamond.transform.position = diamondPos;
+                spawnedDiamond.SetActive(true);
                 
                 // Each diamond lasts 5 seconds, which is shorter than the 10 second spawn gap. It
                 // is back in the pool before the next spawn.
-                StartCoroutine(RemoveDamond(spawnedProjectile));
+                StartCoroutine(RemoveDiamond(spawnedDiamond));
                 Timer = 10;
             }
         }
     }
 
 
-    private IEnumerator RemoveDamond(GameObject go)
+    private IEnumerator RemoveDiamond(GameObject go)
     {
         yield return new WaitForSeconds(5f);
         go.SetActive(false);

@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class ExplosionScript : MonoBehaviour
 {
-    private int explosionForce;
-    private float explosionRadius;
-    private float explosionUpward;
-    private float[] explosionRadiusNumbers;
+    private int forceX;
+    private float forceY;
+    private float forceZ;
+    private float[] forceYValues;
     private int randomIndex;
 
     private Rigidbody[] rigidBody;
@@ -16,7 +16,7 @@ public class ExplosionScript : MonoBehaviour
     void Awake()
     {
         // The y impulse is either -10 or 10, chosen per piece.
-        explosionRadiusNumbers = new float[]{-10, 10};
+        forceYValues = new float[]{-10, 10};
         rigidBody = GetComponentsInChildren<Rigidbody>();
         startPositions = new Vector3[rigidBody.Length];
         startRotations = new Quaternion[rigidBody.Length];
@@ -50,11 +50,11 @@ public class ExplosionScript : MonoBehaviour
             rb.isKinematic = false;
             
             // The integer range gives x impulses from -40 to 39.
-            explosionForce = Random.Range(-40, 40);
-            randomIndex = Random.Range(0, explosionRadiusNumbers.Length);
-            explosionRadius = explosionRadiusNumbers[randomIndex];
-            explosionUpward = Random.Range(-0.4f, 0.4f);
-            rb.AddForce(new Vector3(explosionForce, explosionRadius, explosionUpward), ForceMode.Impulse);
+            forceX = Random.Range(-40, 40);
+            randomIndex = Random.Range(0, forceYValues.Length);
+            forceY = forceYValues[randomIndex];
+            forceZ = Random.Range(-0.4f, 0.4f);
+            rb.AddForce(new Vector3(forceX, forceY, forceZ), ForceMode.Impulse);
             RandomRotation(rb.gameObject);
         }
     }

@@ -30,7 +30,7 @@ public class AdsManager : MonoBehaviour
     /// Equals the -1 sentinel checked in OnPlayerDied, so the first death offers the reward at
     /// once.
     /// </summary>
-    private float lastestDisplayedRewardVideoAdTime = -1;
+    private float latestDisplayedRewardVideoAdTime = -1;
 
     private InterstitialAd videoAd;
 
@@ -145,10 +145,10 @@ public class AdsManager : MonoBehaviour
         ShowBanner();
 
         // The reward offer appears at most once per 90 seconds of play time.
-        if ((lastestDisplayedRewardVideoAdTime == -1 || Time.time - lastestDisplayedRewardVideoAdTime >= intervalBetweenRewardVideoAdInSeconds)) 
+        if ((latestDisplayedRewardVideoAdTime == -1 || Time.time - latestDisplayedRewardVideoAdTime >= intervalBetweenRewardVideoAdInSeconds)) 
         {
             rewardObject.SetActive(true);
-            lastestDisplayedRewardVideoAdTime = Time.time;
+            latestDisplayedRewardVideoAdTime = Time.time;
         }
     }
 

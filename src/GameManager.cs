@@ -32,9 +32,9 @@ public class GameManager : MonoBehaviour
     private enum PageState
     {
         None,
-        Start
-       ,GameOver
-       }
+        Start,
+        GameOver
+    }
 
     void Awake()
     {
@@ -48,9 +48,9 @@ public class GameManager : MonoBehaviour
         // 0 or 1 are ignored.
         if (PlayerPrefs.HasKey("Mute"))
         {
-            var temp = PlayerPrefs.GetInt("Mute");
+            var mute = PlayerPrefs.GetInt("Mute");
 
-            if (temp == 1)
+            if (mute == 1)
             {
                 muteLine.SetActive(true);
                 gameMusic.volume = 0;
@@ -59,7 +59,7 @@ public class GameManager : MonoBehaviour
                 points.volume = 0;
                 cubePop.volume = 0;
             }
-            else if (temp == 0)
+            else if (mute == 0)
             {
                 muteLine.SetActive(false);
                 gameMusic.volume = 0.75f;
